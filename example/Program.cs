@@ -114,6 +114,9 @@ public static class MainScene
                 Engine.Press();
                 if (Menu()) MainController.instance.GamePlay();
                 break;
+            case "world":
+                if (Menu()) MainController.instance.GameChooseWorld(int.Parse(mWords[1]));
+                break;
             case "tap":
                 Engine.Press();
                 PlayerController.instance.GameOneTap();

@@ -53,4 +53,14 @@ public class MainController : MonoBehaviour
             PlayerController.instance.GameStart();
         }
     }
+
+    /// <summary>
+    /// 选择世界 0 无尽模式 1 以上 关卡
+    /// </summary>
+    public void GameChooseWorld(int mWorld)
+    {
+        PlayerPrefs.SetInt("World", mWorld);
+        PlayerPrefs.Save();
+        PlayerController.instance.GameGetLevelData();
+    }
 }
