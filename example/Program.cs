@@ -108,6 +108,7 @@ public static class MainScene
     public static string Run(string mCommand)
     {
         string[] mWords = mCommand.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        PlayerController mPlayer = PlayerController.instance;
         switch (mWords.FirstOrDefault())
         {
             case "play":
@@ -117,9 +118,18 @@ public static class MainScene
             case "world":
                 if (Menu()) MainController.instance.GameChooseWorld(int.Parse(mWords[1]));
                 break;
+            case "hint":
+                if (mPlayer.hintBtn.enabled && mPlayer.hintBtn.gameObject.activeInHierarchy) mPlayer.GameHintBtnClicked();
+                break;
+            case "buyhint":
+                if (mPlayer.hintStorePanel.activeInHierarchy) mPlayer.HintStoreBuyWithCoin();
+                break;
+            case "closestore":
+                mPlayer.hintStorePanel.SetActive(false);
+                break;
             case "tap":
                 Engine.Press();
-                PlayerController.instance.GameOneTap();
+                mPlayer.GameOneTap();
                 break;
             case "wait":
                 for (float t = Step; t < float.Parse(mWords[1]); t += Step) Engine.Frame(Step);
@@ -135,7 +145,7 @@ public static class MainScene
     {
         PlayerController mPlayer = PlayerController.instance;
         MainController mMain = MainController.instance;
-        string mPages = string.Join(",", Enumerable.Range(0, 12).Where(i => mMain.gamePages[i].activeSelf));
+        string mPages = string.Join(",", Enumerable.Range(0, 12).Where(i => mMain.gamePages[i].activeSelf)) + (mPlayer.hintStorePanel.activeSelf ? ",store" : "");
         return string.Format("state {0} | score {1} | level {2} | hints {3} | pages {4} | prepare {5} | stick {6}",
             mMain.gameIsRunning, mPlayer.scoreTxt.text, mPlayer.levelTxt.text.Trim(), mPlayer.hintTotalText.text, mPages,
             mMain.gameIsPrepared, mPlayer.stickObject ? mPlayer.stickObject.transform.localPosition.ToString() : "-");

@@ -60,6 +60,12 @@ public static class GlobalHelper
         return PlayerPrefs.GetInt("Coins");
     }
 
+    public static void AddCoins(int mAddTotal)
+    {
+        PlayerPrefs.SetInt("Coins", GetCoins() + mAddTotal);
+        PlayerPrefs.Save();
+    }
+
     public static int GetPlayTimes()
     {
         playTimes = PlayerPrefs.GetInt("PlayTimes");

@@ -116,6 +116,7 @@ public class PlayerController : MonoBehaviour
         hintStorePanel.transform.localScale = new Vector3(1, 1, 1);
         hintStorePanel.gameObject.SetActive(false);
         hintBtnStartPos = hintBtn.transform.localPosition;
+        AddHint(0);
         GameGetLevelData();
         gameSaveDataPath = Application.persistentDataPath + "/LevelWorld_" + world.ToString() + ".txt";
         stickUnlocked = PlayerPrefs.GetString("StickUnlocked", ",0,");
@@ -831,6 +832,35 @@ public class PlayerController : MonoBehaviour
         }
         hintTotalText.text = mHintTotal.ToString();
         GameHintBtnCheckTotal();
+    }
+
+    /// <summary>
+    /// 提示按钮: 使用一个提示, 没有则打开商店
+    /// </summary>
+    public void GameHintBtnClicked()
+    {
+        if (PlayerPrefs.GetInt("HintTotal") > 0)
+        {
+            AddHint(-1);
+            StartCoroutine(GamePowerUp());
+        }
+        else
+        {
+            hintStorePanel.SetActive(true);
+        }
+    }
+
+    /// <summary>
+    /// 用硬币购买一个提示
+    /// </summary>
+    public void HintStoreBuyWithCoin()
+    {
+        if (GlobalHelper.GetCoins() >= hintPrice)
+        {
+            GlobalHelper.AddCoins(-hintPrice);
+            AddHint(1);
+            hintStorePanel.SetActive(false);
+        }
     }
 
     /// <summary>
