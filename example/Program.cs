@@ -109,14 +109,15 @@ public static class MainScene
     {
         string[] mWords = mCommand.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
         PlayerController mPlayer = PlayerController.instance;
+        MainController mMain = MainController.instance;
         switch (mWords.FirstOrDefault())
         {
             case "play":
                 Engine.Press();
-                if (Menu()) MainController.instance.GamePlay();
+                if (Menu()) mMain.GamePlay();
                 break;
             case "world":
-                if (Menu()) MainController.instance.GameChooseWorld(int.Parse(mWords[1]));
+                if (Menu()) mMain.GameChooseWorld(int.Parse(mWords[1]));
                 break;
             case "hint":
                 if (mPlayer.hintBtn.enabled && mPlayer.hintBtn.gameObject.activeInHierarchy) mPlayer.GameHintBtnClicked();
@@ -126,6 +127,12 @@ public static class MainScene
                 break;
             case "closestore":
                 mPlayer.hintStorePanel.SetActive(false);
+                break;
+            case "continue":
+                if (mMain.preparePanels[1].activeSelf) mMain.GameContinue();
+                break;
+            case "giveup":
+                if (mMain.preparePanels[1].activeSelf) mMain.GameGiveUp();
                 break;
             case "tap":
                 Engine.Press();

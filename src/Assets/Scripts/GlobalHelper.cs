@@ -102,4 +102,18 @@ public static class GlobalHelper
     {
         return Advertisement.IsReady("rewardedVideo");
     }
+
+    /// <summary>
+    /// 播放奖励视频, 看完后给奖励
+    /// </summary>
+    public static void AdShowVideo(Action mReward)
+    {
+        Advertisement.Show("rewardedVideo", new ShowOptions { resultCallback = mResult =>
+        {
+            if (mResult == ShowResult.Finished)
+            {
+                mReward();
+            }
+        } });
+    }
 }

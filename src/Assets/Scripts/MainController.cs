@@ -63,4 +63,28 @@ public class MainController : MonoBehaviour
         PlayerPrefs.Save();
         PlayerController.instance.GameGetLevelData();
     }
+
+    /// <summary>
+    /// 继续游戏: 用硬币, 否则看视频广告
+    /// </summary>
+    public void GameContinue()
+    {
+        if (PlayerController.instance.GameContinueCanUseCoin())
+        {
+            GlobalHelper.AddCoins(-GlobalGameHelper.coinUnit());
+            PlayerController.instance.GameRestart();
+        }
+        else if (GlobalHelper.AdVideoReady())
+        {
+            GlobalHelper.AdShowVideo(PlayerController.instance.GameRestart);
+        }
+    }
+
+    /// <summary>
+    /// 放弃继续
+    /// </summary>
+    public void GameGiveUp()
+    {
+        GamePrepare(1);
+    }
 }
