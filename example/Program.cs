@@ -10,6 +10,8 @@ using UnityEngine.UI;
 public static class MainScene
 {
     public const float Step = 0.02f;
+    public static string peerAddress = "";
+    public static int peerPort = 7777;
 
     static GameObject Child(string mName, GameObject mParent)
     {
@@ -48,7 +50,9 @@ public static class MainScene
         GlobalGameHelper mHelper = mGame.AddComponent<GlobalGameHelper>();
         mGame.AddComponent<ScoreManager>();
         SoundManager mSound = mGame.AddComponent<SoundManager>();
-        mGame.AddComponent<PlayerP2PNet>();
+        PlayerP2PNet mNet = mGame.AddComponent<PlayerP2PNet>();
+        mNet.p2pAddress = peerAddress;
+        mNet.p2pPort = peerPort;
         PlayerController mPlayer = mGame.AddComponent<PlayerController>();
 
         mHelper.colors = new Color[] { new Color(0.3f, 0.6f, 0.4f), new Color(0.8f, 0.5f, 0.2f) };
@@ -134,6 +138,9 @@ public static class MainScene
             case "giveup":
                 if (mMain.preparePanels[1].activeSelf) mMain.GameGiveUp();
                 break;
+            case "p2p":
+                if (Menu()) PlayerP2PNet.instance.GameP2PStart();
+                break;
             case "tap":
                 Engine.Press();
                 mPlayer.GameOneTap();
@@ -148,19 +155,31 @@ public static class MainScene
         return Show();
     }
 
+    /// <summary>The blocks (1) or stones (2) on the ground.</summary>
+    public static BlockManager[] Items(int mType)
+    {
+        Transform mGround = PlayerController.instance.groundParent.transform;
+        return Enumerable.Range(0, mGround.childCount).Select(i => mGround.GetChild(i).GetComponent<BlockManager>())
+            .Where(b => b && b.itemType == mType && b.itemStatus != -1).ToArray();
+    }
+
     public static string Show()
     {
         PlayerController mPlayer = PlayerController.instance;
         MainController mMain = MainController.instance;
         string mPages = string.Join(",", Enumerable.Range(0, 12).Where(i => mMain.gamePages[i].activeSelf)) + (mPlayer.hintStorePanel.activeSelf ? ",store" : "");
-        return string.Format("state {0} | score {1} | level {2} | hints {3} | pages {4} | prepare {5} | stick {6}",
+        return string.Format("state {0} | score {1} | level {2} | hints {3} | pages {4} | prepare {5} | stones {7} | stick {6}",
             mMain.gameIsRunning, mPlayer.scoreTxt.text, mPlayer.levelTxt.text.Trim(), mPlayer.hintTotalText.text, mPages,
-            mMain.gameIsPrepared, mPlayer.stickObject ? mPlayer.stickObject.transform.localPosition.ToString() : "-");
+            mMain.gameIsPrepared, mPlayer.stickObject ? mPlayer.stickObject.transform.localPosition.ToString() : "-", Items(2).Length);
     }
 
     public static void Main(string[] mArgs)
     {
         int mData = Array.IndexOf(mArgs, "--data");
+        int mPeer = Array.IndexOf(mArgs, "--peer");
+        int mPort = Array.IndexOf(mArgs, "--port");
+        if (mPeer >= 0) peerAddress = mPeer + 1 < mArgs.Length && !mArgs[mPeer + 1].StartsWith("--") ? mArgs[mPeer + 1] : "127.0.0.1";
+        if (mPort >= 0) peerPort = int.Parse(mArgs[mPort + 1]);
         Build(mData >= 0 ? mArgs[mData + 1] : "data");
         Console.WriteLine(Show());
         string mLine;

@@ -29,8 +29,7 @@ public abstract class SceneTest
 
     protected BlockManager[] Items(int mType)
     {
-        return Enumerable.Range(0, player.groundParent.transform.childCount).Select(i => player.groundParent.transform.GetChild(i).GetComponent<BlockManager>())
-            .Where(b => b && b.itemType == mType && b.itemStatus != -1).ToArray();
+        return MainScene.Items(mType);
     }
 
     protected void PutOnStick(BlockManager mItem)

@@ -50,6 +50,7 @@ public class MainController : MonoBehaviour
         if (gameIsRunning < 1)
         {
             GlobalHelper.PlayTimesAdd();
+            PlayerController.instance.gameMode = 0;
             PlayerController.instance.GameStart();
         }
     }
