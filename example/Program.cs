@@ -168,9 +168,9 @@ public static class MainScene
         PlayerController mPlayer = PlayerController.instance;
         MainController mMain = MainController.instance;
         string mPages = string.Join(",", Enumerable.Range(0, 12).Where(i => mMain.gamePages[i].activeSelf)) + (mPlayer.hintStorePanel.activeSelf ? ",store" : "");
-        return string.Format("state {0} | score {1} | level {2} | hints {3} | pages {4} | prepare {5} | stones {7} | stick {6}",
+        return string.Format("state {0} | score {1} | level {2} | hints {3} | pages {4} | prepare {5} | stones {6} | stick {7}",
             mMain.gameIsRunning, mPlayer.scoreTxt.text, mPlayer.levelTxt.text.Trim(), mPlayer.hintTotalText.text, mPages,
-            mMain.gameIsPrepared, mPlayer.stickObject ? mPlayer.stickObject.transform.localPosition.ToString() : "-", Items(2).Length);
+            mMain.gameIsPrepared, Items(2).Length, mPlayer.stickObject ? mPlayer.stickObject.transform.localPosition.ToString() : "-");
     }
 
     public static void Main(string[] mArgs)
