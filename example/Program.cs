@@ -68,7 +68,7 @@ public static class MainScene
         GameObject mCanvas = new GameObject("Canvas");
         mMain.gamePages = Enumerable.Range(0, 12).Select(i => Child("Page" + i, mCanvas)).ToArray();
         mMain.preparePanels = new GameObject[] { Child("PreparePlay", mCanvas), Child("PrepareContinue", mCanvas) };
-        foreach (GameObject mPage in mMain.gamePages.Skip(1).Concat(mMain.preparePanels)) mPage.SetActive(false);
+        foreach (GameObject mPage in mMain.gamePages.Skip(1).Concat(mMain.preparePanels.Skip(1))) mPage.SetActive(false);
         mPlayer.scoreTxt = Add<Text>("Score", mCanvas);
         mPlayer.levelTxt = Add<Text>("Level", mCanvas);
         mPlayer.hintTotalText = Add<Text>("HintTotal", mCanvas);
@@ -103,9 +103,10 @@ public static class MainScene
         Engine.Frame(Step);
     }
 
+    /// <summary>The Play, world and two-player buttons are on the prepare screen, open at the start.</summary>
     static bool Menu()
     {
-        return MainController.instance.gamePages[0].activeSelf || MainController.instance.preparePanels[0].activeSelf;
+        return MainController.instance.preparePanels[0].activeSelf;
     }
 
     /// <summary>Runs one command as the player's touch or button press and returns what the screen shows.</summary>
