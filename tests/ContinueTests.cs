@@ -5,9 +5,7 @@ public class ContinueTests : SceneTest
 {
     void FailAfterThreeStones()
     {
-        MainScene.Run("play");
-        MainScene.Run("wait 0.2");
-        MainScene.Run("tap");
+        StartRun();
         for (int i = 0; i < 3; i++) PutOnStick(Items(2)[0]);
         PutOnStick(Items(1)[0]);
         Assert.Equal(-1, main.gameIsRunning);

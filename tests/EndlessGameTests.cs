@@ -27,6 +27,15 @@ public abstract class SceneTest
         MainScene.Build(Application.persistentDataPath);
     }
 
+    /// <summary>Play, then the first press once Play's own press has passed; returns the line after Play.</summary>
+    protected string StartRun()
+    {
+        string mShown = MainScene.Run("play");
+        MainScene.Run("wait 0.2");
+        MainScene.Run("tap");
+        return mShown;
+    }
+
     protected BlockManager[] Items(int mType)
     {
         return MainScene.Items(mType);
@@ -87,9 +96,7 @@ public class EndlessGameTests : SceneTest
     public void AStoneScoresAndGoesWithItsEffect()
     {
         Load(("PlayTimes", 10));
-        MainScene.Run("play");
-        MainScene.Run("wait 0.2");
-        MainScene.Run("tap");
+        StartRun();
         BlockManager mStone = Items(2)[0];
         PutOnStick(mStone);
         Assert.False(mStone);
@@ -101,9 +108,7 @@ public class EndlessGameTests : SceneTest
     public void ABlockEndsTheGameAndPlayStartsAFreshOne()
     {
         Load(("PlayTimes", 10));
-        MainScene.Run("play");
-        MainScene.Run("wait 0.2");
-        MainScene.Run("tap");
+        StartRun();
         PutOnStick(Items(1)[0]);
         Assert.Equal(-1, main.gameIsRunning);
         Assert.True(stickAnimator.GetBool("Death_b"));

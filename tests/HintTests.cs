@@ -7,9 +7,7 @@ public class HintTests : SceneTest
     {
         Load(mPrefs);
         MainScene.Run("world 1");
-        MainScene.Run("play");
-        MainScene.Run("wait 0.2");
-        MainScene.Run("tap");
+        StartRun();
     }
 
     [Fact]

@@ -9,9 +9,7 @@ public class LevelTests : SceneTest
 
     void PlayLevel(string mLevel)
     {
-        Assert.Contains("| level " + mLevel + " |", MainScene.Run("play"));
-        MainScene.Run("wait 0.2");
-        MainScene.Run("tap");
+        Assert.Contains("| level " + mLevel + " |", StartRun());
     }
 
     void PassLevel()
