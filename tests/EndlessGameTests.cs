@@ -68,7 +68,7 @@ public class EndlessGameTests : SceneTest
         Assert.Equal(1, main.gameIsRunning);
         Assert.Equal(SoundManager.instance.gameMusic, SoundManager.instance.musicSource.clip);
         Assert.True(SoundManager.instance.IsMusicOn());
-        BlockManager[] mMoving = Items(1).Where(b => b.itemActionDiretion > -1).ToArray();
+        BlockManager[] mMoving = Items(1).Where(b => b.itemActionDirection > -1).ToArray();
         Assert.NotEmpty(mMoving);
         Vector3 mBefore = mMoving[0].transform.localPosition;
         MainScene.Run("wait 0.5");

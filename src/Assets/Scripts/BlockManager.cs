@@ -4,7 +4,7 @@ public class BlockManager : MonoBehaviour
 {
     public int itemType = 0;//0 stick 1 block 2 stone
     public int itemTag = 0;
-    public int itemActionDiretion = -1;
+    public int itemActionDirection = -1;
     public float itemActionSpeed = 0;
     public float itemActionTimer = 0;
     public int itemStatus = 0;//0 normal 1 powerup -1 destory
@@ -23,7 +23,7 @@ public class BlockManager : MonoBehaviour
             if (itemType == 2)
             {
                 ScoreManager.instance.AddScore(1);
-                mPlayer.GameDrawDestoryStone(itemTag, true);
+                mPlayer.GameDrawDestroyStone(itemTag, true);
             }
             else if (mPlayer.stickObject.GetComponent<BlockManager>().itemStatus != 1)
             {

@@ -37,8 +37,8 @@ public class PlayerController : MonoBehaviour
     private float gameDrawMinZ = -5, gameDrawMaxZ = 5, gameDrawMinX = -5, gameDrawMaxX = 5, gameDrawXWidth = 40, gameDrawZWidth = 40, gameDrawLastZ = 0;
     private int gameDrawBlockTotal = 20,gameDrawStoneTotal=10,gameDrawPlanetTotal=3;
     public Color[] blockColors;
-    private List<BlockManager> blockMangerList=new List<BlockManager> ();
-    private List<BlockManager> stoneMangerList = new List<BlockManager>();
+    private List<BlockManager> blockManagerList=new List<BlockManager> ();
+    private List<BlockManager> stoneManagerList = new List<BlockManager>();
     private Texture[] blockTexture = new Texture[5];
     private int blockTextureType=0;
 
@@ -272,18 +272,18 @@ public class PlayerController : MonoBehaviour
             GameObject mObj = Instantiate(blockPrefab);
             mObj.transform.SetParent(groundParent.transform, false);
             BlockManager mManager = mObj.GetComponent<BlockManager>();
-            mManager.itemTag = blockMangerList.Count;
-            blockMangerList.Add(mManager);
+            mManager.itemTag = blockManagerList.Count;
+            blockManagerList.Add(mManager);
             mObj.transform.localPosition = mPos;
             float mMax = Mathf.Max(Mathf.Abs(mPos.x), Mathf.Abs(mPos.z));
-            mManager.itemActionDiretion = -1;
+            mManager.itemActionDirection = -1;
             if (mMax > 20)
             {
                 mMax = (gameDrawLevel) + mMax * 5;
                 float mBlockMoveRate = GlobalHelper.RandomXXHashGetCode(levelSeeds + " DrawMap mBlockMoveRate " + gameDrawMapId.ToString()) % (int)(mMathSize * mMax) / mMathSize;
                 if (mBlockMoveRate > 100)
                 {
-                    mManager.itemActionDiretion = (int)(mBlockMoveRate) % 4;
+                    mManager.itemActionDirection = (int)(mBlockMoveRate) % 4;
                     mManager.itemActionSpeed = 0.25f + mBlockMoveRate / mMax * (1 + gameDrawLevel / 500f);
                 }
             }
@@ -328,7 +328,7 @@ public class PlayerController : MonoBehaviour
     /// <param name="mTotal"></param>
     private void GameDrawStones(int mTotal)
     {
-        int mTotalNow = stoneMangerList.Count;
+        int mTotalNow = stoneManagerList.Count;
         while (mTotalNow < mTotal)
         {
             mTotalNow++;
@@ -347,9 +347,9 @@ public class PlayerController : MonoBehaviour
         mPos.y = 0.62f;
         GameObject mBlock = Instantiate(stonePrefab);
         mBlock.transform.SetParent(groundParent.transform, false);
-        BlockManager mBlockManger = mBlock.GetComponent<BlockManager>();
-        mBlockManger.itemTag = stoneMangerList.Count;
-        stoneMangerList.Add(mBlockManger);
+        BlockManager mBlockManager = mBlock.GetComponent<BlockManager>();
+        mBlockManager.itemTag = stoneManagerList.Count;
+        stoneManagerList.Add(mBlockManager);
         mBlock.transform.localPosition = mPos;
         yield return null;
     }
@@ -358,16 +358,16 @@ public class PlayerController : MonoBehaviour
     /// 移除物品
     /// </summary>
     /// <param name="mId"></param>
-    public void GameDrawDestoryStone(int mId,bool mIsScore)
+    public void GameDrawDestroyStone(int mId,bool mIsScore)
     {
-        if (mId < stoneMangerList.Count && stoneMangerList[mId] && stoneMangerList[mId].gameObject)
+        if (mId < stoneManagerList.Count && stoneManagerList[mId] && stoneManagerList[mId].gameObject)
         {
-            stoneMangerList[mId].itemStatus = -1;//0 normal 1 powerup -1 destory
+            stoneManagerList[mId].itemStatus = -1;//0 normal 1 powerup -1 destory
             ParticleSystem mParticle = Instantiate(stoneEffectPrefab);
             mParticle.transform.SetParent(groundParent.transform,false);
-            mParticle.transform.localPosition = stoneMangerList[mId].transform.localPosition;
+            mParticle.transform.localPosition = stoneManagerList[mId].transform.localPosition;
             Destroy(mParticle.gameObject, 6);
-            Destroy(stoneMangerList[mId].gameObject);
+            Destroy(stoneManagerList[mId].gameObject);
         }
         if (mIsScore && gameMode > 0)
         {
@@ -475,9 +475,9 @@ public class PlayerController : MonoBehaviour
             GameObject mObj = Instantiate(blockPrefab);
             mObj.transform.SetParent(groundParent.transform, false);
             BlockManager mManager = mObj.GetComponent<BlockManager>();
-            mManager.itemTag = blockMangerList.Count;
-            mManager.itemActionDiretion = -1;
-            blockMangerList.Add(mManager);
+            mManager.itemTag = blockManagerList.Count;
+            mManager.itemActionDirection = -1;
+            blockManagerList.Add(mManager);
             mObj.transform.localPosition = mPos;
             mPlanetBlockTotal[mPlanetBlockId[mPlanetChooseIndex]]++;
             if (mPlanetBlockTotal[mPlanetBlockId[mPlanetChooseIndex]] >= 12)
@@ -604,8 +604,8 @@ public class PlayerController : MonoBehaviour
             }
             /* 绘制Stick */
             groundParent.transform.localPosition = new Vector3(0, 0, 0);
-            blockMangerList.Clear();
-            stoneMangerList.Clear();
+            blockManagerList.Clear();
+            stoneManagerList.Clear();
             stickSpeedDirection = -1;
             stickSpeed = levelTarget>0?2+level/500f:2;
             stickRadius = 2;
@@ -1046,20 +1046,20 @@ public class PlayerController : MonoBehaviour
                 {
                     int[] mNextDirection = new int[] { 2, 3, 0, 1 };
                     float mTimer = 2f;//2
-                    for (int i = 0; i < blockMangerList.Count; i++)
+                    for (int i = 0; i < blockManagerList.Count; i++)
                     {
-                        BlockManager mManager = blockMangerList[i];
-                        if (mManager.itemActionDiretion > -1)
+                        BlockManager mManager = blockManagerList[i];
+                        if (mManager.itemActionDirection > -1)
                         {
                             if (mManager.itemActionTimer >= mTimer)
                             {
-                                mManager.itemActionDiretion = mNextDirection[mManager.itemActionDiretion];
+                                mManager.itemActionDirection = mNextDirection[mManager.itemActionDirection];
                                 mManager.itemActionTimer = mTimer - mManager.itemActionTimer;
                             }
                             mManager.itemActionTimer += Time.deltaTime;
                             Vector3 mPos = mManager.transform.localPosition;
                             float mChangePos = mManager.itemActionSpeed * Time.deltaTime;
-                            switch (mManager.itemActionDiretion)
+                            switch (mManager.itemActionDirection)
                             {
                                 case 0:
                                     mPos.z += mChangePos;

@@ -93,7 +93,7 @@ public class PlayerP2PNet : MonoBehaviour
         }
         else if (mWords[0] == "stone")
         {
-            PlayerController.instance.GameDrawDestoryStone(int.Parse(mWords[2]), false);
+            PlayerController.instance.GameDrawDestroyStone(int.Parse(mWords[2]), false);
         }
         else if (mWords[0] == "over")
         {
