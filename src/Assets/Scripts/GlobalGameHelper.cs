@@ -6,7 +6,7 @@ public class GlobalGameHelper : MonoBehaviour
     public static GlobalGameHelper instance;
     public Color[] colors;
     public static int colorId = 0;
-    public static int luckyHash = 1;//level pack id
+    public static int levelPackId = 1;
     public static int maxLevel = 400;
     public static int btnClicked = 0;//frames left before a press can start the run
 

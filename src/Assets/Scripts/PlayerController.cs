@@ -165,7 +165,7 @@ public class PlayerController : MonoBehaviour
         int[] mLevel = GlobalHelper.LevelDataRead(world);
         level = mLevel[0];levelMax = mLevel[1];levelMaxPlayTimes = mLevel[2];
         if (level < 1) level = 1;
-        levelSeeds=string.Format("world: {0}, level {1}, packId {2} ", world, level, GlobalGameHelper.luckyHash);
+        levelSeeds=string.Format("world: {0}, level {1}, packId {2} ", world, level, GlobalGameHelper.levelPackId);
     }
 
     /// <summary>
@@ -971,18 +971,18 @@ public class PlayerController : MonoBehaviour
                 else if (MainController.instance.gameIsRunning == 1)
                 {
                     float mHalfSize = planet2Size / 2;
-                    bool mNotFound = false;
+                    bool mIsOnPlanet = false;
                     for (int i = 0; i < gameDrawPlanetTotal; i++)
                     {
                         Vector3 mPlanetPos = planetParent.transform.GetChild(i).localPosition;
                         if (Mathf.Abs(mPos.x - mPlanetPos.x) < mHalfSize && Mathf.Abs(mPos.z - mPlanetPos.z) < mHalfSize)
                         {
-                            mNotFound = true;
+                            mIsOnPlanet = true;
                             break;
                         }
 
                     }
-                    if (!mNotFound)
+                    if (!mIsOnPlanet)
                     {
                         stickSpeedDirection *= -1;
                         stickObject.transform.localPosition = mPosOld;
