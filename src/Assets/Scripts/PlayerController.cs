@@ -45,7 +45,7 @@ public class PlayerController : MonoBehaviour
     private int stickSpeedDirection = -1;
     private float stickSpeed = 1;
     private float stickRadius = 1;
-    private Vector3 stickRadiusCenterPos = Vector2.zero;
+    private Vector3 stickRadiusCenterPos = Vector3.zero;
     #endregion
 
     #region Game Level Attr
@@ -113,8 +113,8 @@ public class PlayerController : MonoBehaviour
     void Start()
     {
         bgPanel0.GetComponent<Image>().color = GlobalGameHelper.instance.colors[GlobalGameHelper.colorId];
-        hintStorePanel.transform.localScale = new Vector3(1, 1, 1);
-        hintStorePanel.gameObject.SetActive(false);
+        hintStorePanel.transform.localScale = Vector3.one;
+        hintStorePanel.SetActive(false);
         hintBtnStartPos = hintBtn.transform.localPosition;
         AddHint(0);
         GameGetLevelData();
@@ -223,8 +223,8 @@ public class PlayerController : MonoBehaviour
     /// </summary>
     private GameObject GameDrawOneStick()
     {
-        GameObject mObj = Instantiate(stickPrefab) as GameObject;
-        GameObject mBody = Instantiate(Resources.Load<GameObject>("3rd/Stick/Stick_" + string.Format("{0:D1}", stickNowId))) as GameObject;
+        GameObject mObj = Instantiate(stickPrefab);
+        GameObject mBody = Instantiate(Resources.Load<GameObject>("3rd/Stick/Stick_" + stickNowId.ToString()));
         mBody.transform.SetParent(mObj.transform.GetChild(0), false);
         mBody.GetComponent<Animator>().applyRootMotion = false;
         mObj.transform.SetParent(groundParent.transform, false);
@@ -598,18 +598,18 @@ public class PlayerController : MonoBehaviour
                 hintBtn.transform.localPosition = hintBtnStartPos;
                 if (world == 1 && level == 2)
                 {
-                    hintBtn.transform.localPosition = new Vector2(0, 0);
+                    hintBtn.transform.localPosition = Vector2.zero;
                     hintBtn.transform.DOLocalMove(hintBtnStartPos, 1).SetDelay(0.5f);
                 }
             }
             /* 绘制Stick */
-            groundParent.transform.localPosition = new Vector3(0, 0, 0);
+            groundParent.transform.localPosition = Vector3.zero;
             blockManagerList.Clear();
             stoneManagerList.Clear();
             stickSpeedDirection = -1;
             stickSpeed = levelTarget>0?2+level/500f:2;
             stickRadius = 2;
-            stickRadiusCenterPos = new Vector2(0,0);
+            stickRadiusCenterPos = Vector3.zero;
             GameDrawOneStick();
             if (PlayerP2PNet.gameStatus > 0 || gameMode == 0)
             { /* game action */
@@ -914,7 +914,7 @@ public class PlayerController : MonoBehaviour
                     if (helpStep < 5)
                     {
                         Vector3 mPointPos = stickRadiusCenterPos;mPointPos.y = 0.1f;
-                        helpStepMark = Instantiate(Resources.Load<GameObject>("Selrelia/Game/HelpMarkPrefab")) as GameObject;
+                        helpStepMark = Instantiate(Resources.Load<GameObject>("Selrelia/Game/HelpMarkPrefab"));
                         helpStepMark.transform.SetParent(groundParent.transform, false);
                         helpStepMark.transform.localPosition = mPointPos;
                         Color mColor = Color.white;
@@ -941,23 +941,22 @@ public class PlayerController : MonoBehaviour
         {
             instance = this;
         }
-        if (!MainController.instance||SceneManager.GetActiveScene().name.ToString() != "MainScene") return;
+        if (!MainController.instance||SceneManager.GetActiveScene().name != "MainScene") return;
         //检查游戏状态
         if (MainController.instance.gameIsRunning > 0)
         {
             //move
-            if ((gameMode == 0 && !hintStorePanel.gameObject.activeSelf) || (PlayerP2PNet.gameStatus >= 1 && PlayerP2PNet.gameStatus <= 5))
+            if ((gameMode == 0 && !hintStorePanel.activeSelf) || (PlayerP2PNet.gameStatus >= 1 && PlayerP2PNet.gameStatus <= 5))
             {
                 Vector3 mPos = stickObject.transform.localPosition;
                 Vector3 mPosOld = mPos;
                 Vector2 vector = new Vector2(mPos.x - stickRadiusCenterPos.x, mPos.z - stickRadiusCenterPos.z);
                 float mAngle = Mathf.Atan2(vector.y, vector.x);
-                int isPositive = stickSpeedDirection;
-                float mAngleChange = (stickSpeed * isPositive) * Time.deltaTime + mAngle;
+                float mAngleChange = (stickSpeed * stickSpeedDirection) * Time.deltaTime + mAngle;
                 mPos.x = stickRadiusCenterPos.x + Mathf.Cos(mAngleChange) * (stickRadius);
                 mPos.z = stickRadiusCenterPos.z + Mathf.Sin(mAngleChange) * (stickRadius);
                 stickObject.transform.localPosition = mPos;
-                stickObject.transform.localEulerAngles = new Vector3(0, -mAngleChange * Mathf.Rad2Deg + (isPositive > 0 ? 180 : 0), 0);
+                stickObject.transform.localEulerAngles = new Vector3(0, -mAngleChange * Mathf.Rad2Deg + (stickSpeedDirection > 0 ? 180 : 0), 0);
                 //改变摄像头
                 GameDrawCameraPos(true);
                 /* 检查stick位置 */
@@ -1045,7 +1044,7 @@ public class PlayerController : MonoBehaviour
                 if (levelTarget == 0)
                 {
                     int[] mNextDirection = new int[] { 2, 3, 0, 1 };
-                    float mTimer = 2f;//2
+                    float mTimer = 2f;
                     for (int i = 0; i < blockManagerList.Count; i++)
                     {
                         BlockManager mManager = blockManagerList[i];
